@@ -15,10 +15,9 @@ namespace ContactsChecker
     public static string g_folderName = "";
     static void Main(string[] args)
     {
-      // This never prints, because debugmode is only set from the arguments parsed afterwards.
-      if (debugmode) doutput("Program starting\n\n");
-      
       if (!CheckCommandLineValues(args)) return;
+
+      if (debugmode) doutput("Program starting\n\n");
 
       session = new RDOSession();
 
