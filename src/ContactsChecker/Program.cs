@@ -33,7 +33,7 @@ namespace ContactsChecker
 
       GetStore();
 
-      RDOFolder olContactsFolder = session.GetDefaultFolder(rdoDefaultFolders.olFolderContacts) as RDOFolder;
+      RDOFolder olContactsFolder = session.GetDefaultFolder(rdoDefaultFolders.olFolderContacts);
 
       if (debugmode)
         doutput("Got the contacts folder");
@@ -78,21 +78,18 @@ namespace ContactsChecker
           if (debugmode) doutput("This is an EV hidden message according to the message class");
           
           MAPIUtils mapiUtils =
-            new MAPIUtils() as MAPIUtils;
+            new MAPIUtils();
           if (debugmode) doutput("We got MAPIUtils created");
 
-          IMAPIUtils olMAPIUtils =
-            mapiUtils as IMAPIUtils;
-
           PropList propList =
-            olMAPIUtils.HrGetPropList(olHM, true) as PropList;
+            mapiUtils.HrGetPropList(olHM, true);
 
           if (debugmode) doutput("We called HrGetPropList");
 
           // Property values are read through a SafeMailItem wrapping the hidden message, indexed
           // by the same tags the property list returned.
           SafeMailItem olSafeMail =
-            new SafeMailItem() as SafeMailItem;
+            new SafeMailItem();
 
           olSafeMail.Item = olHM;
 
