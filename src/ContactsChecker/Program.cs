@@ -70,10 +70,10 @@ namespace ContactsChecker
         if (debugmode) doutput("Processing a hidden message");
         // The length check comes first so Substring(0,26) cannot throw on a shorter message class;
         // the prefix match covers any suffix after the filter class.
-        if (olHM.MessageClass.ToString().Length>=26 && (olHM.MessageClass.ToUpper().Substring(0,26) == "IPM.ENTERPRISEVAULT.FILTER"))
+        if (olHM.MessageClass.Length>=26 && (olHM.MessageClass.ToUpper().Substring(0,26) == "IPM.ENTERPRISEVAULT.FILTER"))
         {
           foundEVMessage = true;
-          Console.WriteLine("Message Class: " + olHM.MessageClass.ToString());
+          Console.WriteLine("Message Class: " + olHM.MessageClass);
 
           if (debugmode) doutput("This is an EV hidden message according to the message class");
           
@@ -175,17 +175,17 @@ namespace ContactsChecker
       {
         // Any positive number turns on verbose tracing; zero or a negative number leaves it off,
         // and a non-numeric mode throws here.
-        int num = int.Parse(args[0].ToString());
+        int num = int.Parse(args[0]);
         if (num > 0)
         {
           debugmode = true;
         }
       }
-      g_mbx = args[1].ToString();
-      g_exch_server = args[2].ToString();
+      g_mbx = args[1];
+      g_exch_server = args[2];
       if (args.Length == 4)
       {
-        g_folderName = args[3].ToString();
+        g_folderName = args[3];
       }
       return true;
     }
